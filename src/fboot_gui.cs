@@ -366,7 +366,7 @@ namespace fboot_gui
 			// openFileDialog1
 			// 
 			this.openFileDialog1.FileName = "*.hex";
-			this.openFileDialog1.Filter = "\"HEX File|*.hex\"";
+			this.openFileDialog1.Filter = "HEX File|*.hex";
 			// 
 			// textBoxHexfile
 			// 
