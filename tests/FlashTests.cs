@@ -15,6 +15,7 @@ namespace fboot_gui
 		{
 			Directory.CreateDirectory(folder);
 			log = Path.Combine(folder, "cmd.log");
+			File.Delete(log);
 			Environment.SetEnvironmentVariable("FBOOT_CMD_LOG", log);
 		}
 
@@ -81,7 +82,6 @@ namespace fboot_gui
 		{
 			gui.Dispose();
 			Environment.SetEnvironmentVariable("FBOOT_CMD_LOG", null);
-			File.Delete(log);
 		}
 	}
 }

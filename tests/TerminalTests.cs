@@ -26,6 +26,12 @@ namespace fboot_gui
 			gui.Click("BtnConnect");
 		}
 
+		// The port the form holds open.
+		static SerialPort FormPort()
+		{
+			return (SerialPort)typeof(fboot_gui).GetField("_serialport", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		}
+
 		// What the board receives within a short while.
 		string BoardReads()
 		{
@@ -51,11 +57,15 @@ namespace fboot_gui
 		public void ConnectAndDisconnectSwitchCaptionAndButtons()
 		{
 			Connect();
+			SerialPort port = FormPort();
+			Assert.Equal("/dev/ttyUSB0 9600 None 8 One", string.Join(" ", port.PortName, port.BaudRate, port.Parity, port.DataBits, port.StopBits));
+			Assert.True(port.IsOpen);
 			Assert.Equal("Disconnect", gui.Get<Button>("BtnConnect").Text);
 			Assert.True(gui.Get<Button>("btn_send5").Enabled);
 			Assert.False(gui.Get<Button>("BtnGo").Enabled);
 			Assert.False(gui.Get<ComboBox>("cBoxPort").Enabled);
 			gui.Click("BtnConnect");
+			Assert.False(port.IsOpen);
 			AssertDisconnected();
 		}
 
@@ -110,7 +120,7 @@ namespace fboot_gui
 		{
 			Connect();
 			board.Write("hello");
-			SerialPort port = (SerialPort)typeof(fboot_gui).GetField("_serialport", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			SerialPort port = FormPort();
 			FormDriver.PumpUntil(() => port.BytesToRead == 5);
 			// Raised as .NET raises DataReceived: from a worker thread, with the open port as sender.
 			MethodInfo handler = typeof(fboot_gui).GetMethod("DataReceviedHandler", BindingFlags.NonPublic | BindingFlags.Instance);
