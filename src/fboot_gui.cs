@@ -91,7 +91,7 @@ namespace fboot_gui
 			// to the end first makes ScrollToCaret scroll to the newest text.
 			if (this.mTextStrings.InvokeRequired)
 			{
-				this.mTextStrings.Invoke(new EventHandler(delegate
+				this.mTextStrings.BeginInvoke(new EventHandler(delegate
 				{ 
             		mTextStrings.Text = mTextStrings.Text + msg;
             		this.mTextStrings.SelectionStart=this.mTextStrings.Text.Length;

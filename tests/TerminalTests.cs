@@ -126,8 +126,10 @@ namespace fboot_gui
 			MethodInfo handler = typeof(fboot_gui).GetMethod("DataReceviedHandler", BindingFlags.NonPublic | BindingFlags.Instance);
 			Thread worker = new Thread(() => handler.Invoke(gui.Form, new object[] { port, null }));
 			worker.Start();
-			FormDriver.PumpUntil(() => !worker.IsAlive);
+			// The UI thread waits for the handler, as Disconnect's Close waits for the event thread.
+			Assert.True(worker.Join(2000), "the handler waits for the UI thread");
 			TextBox debug = gui.Get<TextBox>("mTextStrings");
+			FormDriver.PumpUntil(() => debug.Text != "");
 			Assert.Equal("hello\r\n", debug.Text);
 			Assert.Equal(debug.Text.Length, debug.SelectionStart);
 		}
